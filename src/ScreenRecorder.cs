@@ -107,8 +107,8 @@ public class ScreenRecorder : MonoBehaviour
             currentGroundTruthStreamWriter.Dispose();
         }
 
-        currentDetectionStreamWriter = new StreamWriter(folder + "\\det\\det.txt");
-        currentGroundTruthStreamWriter = new StreamWriter(folder + "\\gt\\gt.txt");
+        currentDetectionStreamWriter = new StreamWriter(folder + "/det/det.txt");
+        currentGroundTruthStreamWriter = new StreamWriter(folder + "/gt/gt.txt");
 
     }
 
@@ -153,7 +153,7 @@ public class ScreenRecorder : MonoBehaviour
                 var stringPath = folder + "/..";
                 folder = Path.GetFullPath(stringPath);
             }
-            folder += "\\screenshots";
+            folder += "/screenshots";
 
             // Create the folder
             System.IO.Directory.CreateDirectory(folder);
@@ -164,8 +164,8 @@ public class ScreenRecorder : MonoBehaviour
         }
 
 
-        // Six-digit zero-padded names, e.g. frame 42 as PNG gives img1\000042.png.
-        var filename = string.Format("{0}\\img1\\{1}.{2}", folder, frameCounter.ToString("D6"), format.ToString().ToLower());
+        // Six-digit zero-padded names, e.g. frame 42 as PNG gives img1/000042.png.
+        var filename = string.Format("{0}/img1/{1}.{2}", folder, frameCounter.ToString("D6"), format.ToString().ToLower());
         frameCounter++;
         return filename;
     }

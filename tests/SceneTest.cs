@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +19,24 @@ public abstract class SceneTest : IDisposable
     protected static void RunFrames(int count)
     {
         for (int i = 0; i < count; i++) Scene.RunFrame();
+    }
+
+    /// <summary>A new empty working folder, where the recorder puts Data/.</summary>
+    protected static string EnterNewFolder(string name = "sim")
+    {
+        string folder = Directory.CreateDirectory(Path.Combine(Directory.CreateTempSubdirectory().FullName, name)).FullName;
+        Directory.SetCurrentDirectory(folder);
+        return folder;
+    }
+
+    /// <summary>The recorder writes each image on a thread of its own; waits until it is written.</summary>
+    protected static byte[] ReadImage(string path)
+    {
+        for (int attempt = 0; ; attempt++)
+        {
+            try { return File.ReadAllBytes(path); }
+            catch (IOException) when (attempt < 100) { Thread.Sleep(50); }
+        }
     }
 
     protected static void AssertNear(Vector3 expected, Vector3 actual)
