@@ -52,7 +52,7 @@ public class RandomSpawner : MonoBehaviour
         int l = navTriangulation.vertices.Length;
         if(l > 0)
         {
-            int randomTriangleIndex = Random.Range(0, l - 1);
+            int randomTriangleIndex = Random.Range(0, l);
             return navTriangulation.vertices[randomTriangleIndex];
         }
         Debug.LogError("Something went wrong with random spawning");
