@@ -123,9 +123,9 @@ public class CameraManager : MonoBehaviour {
             Regex test = new Regex(subPattern);
             foreach (string directoryName in directories)
             {
-                // Only the first run of digits in each full path counts, e.g.
-                // "C:/Sim/Data/session_12" gives 12.
-                Match m = test.Match(directoryName);
+                // The first run of digits in the folder's own name counts, e.g.
+                // "C:/Sim2/Data/session_12" gives 12.
+                Match m = test.Match(Path.GetFileName(directoryName));
                 if (m.Success)
                 {
                     int number;

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
@@ -41,11 +40,7 @@ public class CrowdTests : SceneTest
 
         // Without a navmesh: an error is logged and people stand at the origin.
         NavMesh.triangulation = new NavMeshTriangulation { vertices = new Vector3[0] };
-        var log = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(log);
-        try { scene.Execute("spawn 1"); } finally { Console.SetOut(console); }
-        Assert.Contains("Something went wrong with random spawning", log.ToString());
+        Assert.Contains("Something went wrong with random spawning", Console(() => scene.Execute("spawn 1")));
         Assert.Equal(Vector3.zero, scene.Spawner.spawnedHumans[0].transform.position);
     }
 

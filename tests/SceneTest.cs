@@ -39,6 +39,16 @@ public abstract class SceneTest : IDisposable
         }
     }
 
+    /// <summary>What the action writes on the console.</summary>
+    protected static string Console(Action action)
+    {
+        var log = new StringWriter();
+        var console = System.Console.Out;
+        System.Console.SetOut(log);
+        try { action(); } finally { System.Console.SetOut(console); }
+        return log.ToString();
+    }
+
     protected static void AssertNear(Vector3 expected, Vector3 actual)
     {
         Assert.True(Vector3.Distance(expected, actual) < 1e-3f, $"expected ({expected.x}, {expected.y}, {expected.z}), got ({actual.x}, {actual.y}, {actual.z})");
