@@ -172,7 +172,7 @@ namespace UnityEngine {
             foreach (var agent in Live<AI.NavMeshAgent>())
                 if (agent.enabled) agent.Move();
             foreach (var b in behaviours)
-                if (b.started && b.GetComponent<Animator>() != null) Call(b, "OnAnimatorMove");
+                if (b.enabled && b.started && b.GetComponent<Animator>() != null) Call(b, "OnAnimatorMove");
             foreach (var camera in Live<Camera>())
                 if (camera.enabled) camera.Render();
             var destroys = pending.ToList();

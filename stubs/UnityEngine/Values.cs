@@ -85,7 +85,7 @@ namespace UnityEngine {
     public static class Random {
         static readonly System.Random random = new System.Random();
         /// <summary>The upper bound is left out.</summary>
-        public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
+        public static int Range(int min, int max) => random.Next(min, max);
         /// <summary>Both bounds are included.</summary>
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
     }
