@@ -45,6 +45,8 @@ public class RecordingTests : SceneTest
         Assert.Equal(4, Directory.GetDirectories(data).Length);
         for (int session = 0; session < 4; session++)
         {
+            // Waits for both images, which are written on threads of their own, before listing.
+            Assert.All(new[] { "000001.ppm", "000002.ppm" }, name => ReadImage(Session(session, "img1/" + name)));
             Assert.Equal(new[] { "000001.ppm", "000002.ppm" }, Directory.GetFiles(Session(session, "img1")).Select(Path.GetFileName).OrderBy(n => n));
             string[] gt = File.ReadAllLines(Session(session, "gt/gt.txt"));
             string[] det = File.ReadAllLines(Session(session, "det/det.txt"));

@@ -10,7 +10,7 @@ using Xunit;
 /// <summary>Each test builds its own scene; it is unloaded afterwards, as Unity does on quit.</summary>
 public abstract class SceneTest : IDisposable
 {
-    public virtual void Dispose()
+    public void Dispose()
     {
         Scene.Unload();
         Input.heldKeys.Clear();

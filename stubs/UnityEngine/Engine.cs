@@ -52,7 +52,7 @@ namespace UnityEngine {
         static readonly string[] layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
         public static int GetMask(params string[] layerNames) {
             int mask = 0;
-            foreach (string name in layerNames) if (Array.IndexOf(layers, name) >= 0) mask |= 1 << Array.IndexOf(layers, name);
+            foreach (int layer in Array.ConvertAll(layerNames, name => Array.IndexOf(layers, name))) if (layer >= 0) mask |= 1 << layer;
             return mask;
         }
     }
