@@ -9,16 +9,16 @@ public class LookAtCameraBehaviour : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Camera.current can be null outside rendering, so the frame is skipped.
-		if (Camera.current == null)
+		// Camera.main is null while no enabled camera is tagged MainCamera, so the frame is skipped.
+		if (Camera.main == null)
 			return;
 
 		// Using the object's own height keeps it upright, turning only around the vertical axis.
 		transform.LookAt (
 			new Vector3 (
-				Camera.current.transform.position.x,
+				Camera.main.transform.position.x,
 				transform.position.y,
-				Camera.current.transform.position.z)
+				Camera.main.transform.position.z)
 		);
 	}
 }

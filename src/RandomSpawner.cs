@@ -24,7 +24,7 @@ public class RandomSpawner : MonoBehaviour
         spawnedHumans.Clear();
 
         NavMeshTriangulation navTriangulation = NavMesh.CalculateTriangulation();
-        if (humanPrefabs != null)
+        if (humanPrefabs != null && humanPrefabs.Length > 0)
         {
             for (int i = 0; i < amountToSpawn; ++i)
             {

@@ -66,6 +66,7 @@ public class ScreenRecorder : MonoBehaviour
     void OnRecordingEnd()
     {
         Time.timeScale = 1f;
+        FPSadjusted = false;
         DisposeFileStreams();
         endNotificationSource.Play();
     }
@@ -82,9 +83,9 @@ public class ScreenRecorder : MonoBehaviour
 
     public void StopRecording()
     {
-        OnScreenRecorderDisabled();
-
         this.enabled = false;
+
+        OnScreenRecorderDisabled();
     }
 
     /// <summary>
@@ -141,7 +142,7 @@ public class ScreenRecorder : MonoBehaviour
 
     /// <summary>
     /// With no session folder, images go under a screenshots folder (next to Assets in the editor),
-    /// numbered from the count of matching files in that folder.
+    /// numbered from the count of matching files in its img1 folder.
     /// </summary>
     private string uniqueFilename(int width, int height)
     {
@@ -155,11 +156,11 @@ public class ScreenRecorder : MonoBehaviour
             }
             folder += "/screenshots";
 
-            // Create the folder
-            System.IO.Directory.CreateDirectory(folder);
+            // Create the folder with its img1 subfolder, where the images go
+            System.IO.Directory.CreateDirectory(folder + "/img1");
 
             var searchPattern = string.Format("*.{0}", format.ToString().ToLower());
-            frameCounter = System.IO.Directory.GetFiles(folder, searchPattern,
+            frameCounter = System.IO.Directory.GetFiles(folder + "/img1", searchPattern,
                 System.IO.SearchOption.TopDirectoryOnly).Length;
         }
 
@@ -200,8 +201,6 @@ public class ScreenRecorder : MonoBehaviour
         // ReadPixels copies from the active render target, so it must run while renderTexture is
         // active.
         screenShot.ReadPixels(rect, 0, 0);
-        // Released so the camera renders to the screen again.
-        cameraToUse.targetTexture = null;
         RenderTexture.active = null; // added to avoid errors
 
         // set up to process as file
@@ -225,7 +224,14 @@ public class ScreenRecorder : MonoBehaviour
             // create a file header for ppm formatted file
             var headerStr = string.Format("P6\n{0} {1}\n255\n", rect.width, rect.height);
             fileHeader = System.Text.Encoding.ASCII.GetBytes(headerStr);
-            fileData = screenShot.GetRawTextureData();
+            // Texture rows run bottom-up and PPM rows top-down, so the rows are written in reverse.
+            var rawData = screenShot.GetRawTextureData();
+            fileData = new byte[rawData.Length];
+            int rowLength = rawData.Length / (int)rect.height;
+            for (int row = 0; row < (int)rect.height; row++)
+            {
+                Array.Copy(rawData, row * rowLength, fileData, fileData.Length - (row + 1) * rowLength, rowLength);
+            }
         }
 
         // create new thread to save the image to file (only operation that can be done in a thread)
@@ -243,7 +249,10 @@ public class ScreenRecorder : MonoBehaviour
 
 
         // Annotations use frameCounter - 1, which after uniqueFilename is this image's number.
+        // The boxes are projected while renderTexture is still the target, so they are in its pixels.
         gatherCurrentFrameHumanData();
+        // Released so the camera renders to the screen again.
+        cameraToUse.targetTexture = null;
 
         if (hideGameObject != null)
         {
@@ -257,7 +266,6 @@ public class ScreenRecorder : MonoBehaviour
         if (secondsToRecord * framesPerSecond <= frameCounter - 1)
         {
             StopRecording();
-            OnScreenRecorderDisabled();
 
             // Each camera records maxRepetitions sessions, each in its own folder, before the next
             // camera; after the last camera SetNextCamera returns false and recording stays off.
@@ -345,16 +353,16 @@ public class ScreenRecorder : MonoBehaviour
     }
 
     /// <summary>
-    /// Visible means the box's top-left lies within the screen resolution and nothing outside the
+    /// Visible means the box's top-left lies within the recorded image and nothing outside the
     /// Human layer blocks a line from the camera to the human's origin.
     /// </summary>
     private bool isVisibleByCamera(Rect humanBoundingBox, GameObject spawnedHuman)
     {
-        if (humanBoundingBox.x < 0 || humanBoundingBox.x > Screen.currentResolution.width)
+        if (humanBoundingBox.x < 0 || humanBoundingBox.x > rect.width)
         {
             return false;
         }
-        if (humanBoundingBox.y < 0 || humanBoundingBox.y > Screen.currentResolution.height)
+        if (humanBoundingBox.y < 0 || humanBoundingBox.y > rect.height)
         {
             return false;
         }
@@ -391,7 +399,7 @@ public class ScreenRecorder : MonoBehaviour
     /// Projects all eight corners of the world bounds and takes their 2D min and max, so the box
     /// encloses the whole renderer on screen.
     /// </summary>
-    private static Rect GUIRectFromRenderer(Renderer renderer)
+    private Rect GUIRectFromRenderer(Renderer renderer)
     {
         var bounds = renderer.bounds.center;
         var extents = renderer.bounds.extents;
@@ -420,18 +428,19 @@ public class ScreenRecorder : MonoBehaviour
     }
 
     // Screen space has its origin at the bottom, GUI space at the top, so the y axis is inverted.
-    private static Vector2 WorldToGUIPoint(Vector3 world)
+    // The point is projected through activeCamera into the pixels of the recorded image.
+    private Vector2 WorldToGUIPoint(Vector3 world)
     {
-        var point = Camera.main.WorldToScreenPoint(world);
+        var point = activeCamera.WorldToScreenPoint(world);
         var returnVector = (Vector2)point;
-        // e.g. on a 600-pixel-high screen, screen y 100 becomes GUI y 500.
-        returnVector.y = Screen.height - returnVector.y;
+        // e.g. in a 600-pixel-high image, screen y 100 becomes GUI y 500.
+        returnVector.y = rect.height - returnVector.y;
         return returnVector;
     }
 
     private void adjustTimeScaleToDesiredFPS()
     {
-        // we need to adjust the timeScale only once!
+        // we need to adjust the timeScale only once per session, as each end resets it!
         if (!FPSadjusted)
         {
             // Set once from the first frame's deltaTime, e.g. 15 fps with deltaTime 0.02 gives

@@ -22,15 +22,17 @@ public class BehaviourTests : SceneTest
     }
 
     [Fact]
-    public void LookAtCameraBehaviourTurnsAboutTheVerticalOnlyOnceACameraHasRendered()
+    public void LookAtCameraBehaviourTurnsAboutTheVerticalTowardTheMainCamera()
     {
         var sign = new GameObject("Sign").AddComponent<LookAtCameraBehaviour>();
         sign.transform.position = new Vector3(0, 1, 0);
         Scene.RunFrame();
         AssertNear(Vector3.forward, sign.transform.forward);
 
-        new GameObject("Camera").AddComponent<Camera>().transform.position = new Vector3(10, 20, 0);
-        RunFrames(2);
+        var camera = new GameObject("Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>().transform.position = new Vector3(10, 20, 0);
+        Scene.RunFrame();
 
         AssertNear(Vector3.right, sign.transform.forward);
     }

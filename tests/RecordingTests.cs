@@ -37,7 +37,10 @@ public class RecordingTests : SceneTest
         Run("record");
         Assert.Equal("Stop recording", scene.RecordLabel.text);
 
-        string log = Console(() => Run("frames 10"));
+        // Each session sets the time scale for its fps anew: (1 / 2) / (1 / 60) * 0.25.
+        Run("frames 3");
+        Assert.Equal(7.5f, Time.timeScale, 3);
+        string log = Console(() => Run("frames 7"));
 
         Assert.Contains("AudioSource on Cameras plays", log);
         Assert.Equal("Record", scene.RecordLabel.text);
@@ -75,6 +78,35 @@ public class RecordingTests : SceneTest
             if (length > 0) Assert.Equal(length, image.Length);
             if (format == "PNG") Assert.Equal("00000140000000F0", Convert.ToHexString(image, 16, 8));
         }
+    }
+
+    [Fact]
+    public void BoxesAreInThePixelsOfTheRecordedImageThroughTheRecordingCamera()
+    {
+        foreach (var camera in scene.CameraManager.GetComponentsInChildren<Camera>()) camera.gameObject.tag = "Untagged";
+        Run("width 320", "height 240", "spawn 2");
+        scene.Spawner.spawnedHumans[0].transform.position = Vector3.zero;
+        // Just past the right edge of camera 1's 320-pixel image, well inside the 800-pixel screen.
+        scene.Spawner.spawnedHumans[1].transform.position = new Vector3(13, 0, 0);
+        Run("record", "frames 1", "record");
+
+        float[] box = Assert.Single(File.ReadAllLines(Session(0, "gt/gt.txt"))).Split(", ").Skip(2).Take(4).Select(float.Parse).ToArray();
+        Assert.True(Math.Abs(box[0] + box[2] / 2 - 160) < 5 && box[1] >= 0 && box[1] + box[3] <= 240, string.Join(", ", box));
+    }
+
+    [Fact]
+    public void WithoutASessionImagesGoToScreenshotsImg1NumberedAfterThoseThere()
+    {
+        string img1 = Path.Combine(Application.dataPath, "screenshots", "img1");
+        if (Directory.Exists(img1)) Directory.Delete(img1, true);
+        scene.Recorder.enabled = true;
+        Run("frames 2");
+        Scene.Unload();
+        new ExampleScene().Recorder.enabled = true;
+        Scene.RunFrame();
+
+        Assert.All(new[] { "000000.ppm", "000001.ppm", "000002.ppm" }, name => ReadImage(Path.Combine(img1, name)));
+        Assert.Equal(3, Directory.GetFiles(img1).Length);
     }
 
     [Fact]

@@ -184,7 +184,6 @@ namespace UnityEngine {
         public static void Unload() {
             objects.Where(o => o.transform.parent == null).ToList().ForEach(DestroyNow);
             pending.Clear();
-            Camera.current = null;
             Shader.loaded.Clear();
             AI.NavMesh.triangulation = new AI.NavMeshTriangulation { vertices = new Vector3[0] };
         }

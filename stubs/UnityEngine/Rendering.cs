@@ -7,22 +7,17 @@ using System.Linq;
 using StbImageWriteSharp;
 
 namespace UnityEngine {
-    public struct Resolution { public int width, height; }
-
     public static class Screen {
         public static int width => 800;
         public static int height => 600;
-        public static Resolution currentResolution => new Resolution { width = width, height = height };
     }
 
     public class Camera : Behaviour {
         public RenderTexture targetTexture;
         public float fieldOfView = 60;
-        /// <summary>The camera that rendered last.</summary>
-        public static Camera current;
         public static Camera main => Scene.Live<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera");
 
-        public void Render() { current = this; }
+        public void Render() { }
 
         /// <summary>Pixels of the target texture, or of the screen without one, from the bottom left; z is the depth.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position) {
