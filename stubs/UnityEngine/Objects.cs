@@ -173,8 +173,6 @@ namespace UnityEngine {
                 if (agent.enabled) agent.Move();
             foreach (var b in behaviours)
                 if (b.enabled && b.started && b.GetComponent<Animator>() != null) Call(b, "OnAnimatorMove");
-            foreach (var camera in Live<Camera>())
-                if (camera.enabled) camera.Render();
             var destroys = pending.ToList();
             pending.Clear();
             destroys.ForEach(DestroyNow);

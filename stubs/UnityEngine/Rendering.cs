@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: screen, cameras, textures, renderers and materials. Nothing is
+// Stands in for the Unity engine: cameras, textures, renderers and materials. Nothing is
 // drawn: a render texture keeps the pixels it holds (black).
 using System;
 using System.Collections.Generic;
@@ -7,11 +7,6 @@ using System.Linq;
 using StbImageWriteSharp;
 
 namespace UnityEngine {
-    public static class Screen {
-        public static int width => 800;
-        public static int height => 600;
-    }
-
     public class Camera : Behaviour {
         public RenderTexture targetTexture;
         public float fieldOfView = 60;
@@ -19,11 +14,11 @@ namespace UnityEngine {
 
         public void Render() { }
 
-        /// <summary>Pixels of the target texture, or of the screen without one, from the bottom left; z is the depth.</summary>
+        /// <summary>Pixels of the target texture, from the bottom left; z is the depth.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position) {
             Vector3 v = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float width = targetTexture == null ? Screen.width : targetTexture.width;
-            float height = targetTexture == null ? Screen.height : targetTexture.height;
+            float width = targetTexture.width;
+            float height = targetTexture.height;
             float focal = height / 2 / MathF.Tan(fieldOfView * MathF.PI / 360);
             return new Vector3(width / 2 + v.x * focal / v.z, height / 2 + v.y * focal / v.z, v.z);
         }
