@@ -118,23 +118,23 @@ public class CameraManager : MonoBehaviour {
         }
         else if (directories.Length > 0)
         {
-            List<int> digits = new List<int>();
+            List<int> sessionNumbers = new List<int>();
             string subPattern = "[0-9]+";
-            Regex test = new Regex(subPattern);
+            Regex numberRegex = new Regex(subPattern);
             foreach (string directoryName in directories)
             {
                 // The first run of digits in the folder's own name counts, e.g.
                 // "C:/Sim2/Data/session_12" gives 12.
-                Match m = test.Match(Path.GetFileName(directoryName));
+                Match m = numberRegex.Match(Path.GetFileName(directoryName));
                 if (m.Success)
                 {
                     int number;
                     int.TryParse(m.Value, out number);
-                    digits.Add(number);
+                    sessionNumbers.Add(number);
                 }
             }
 
-            sessionNumber = Mathf.Max(digits.ToArray()) + 1;
+            sessionNumber = Mathf.Max(sessionNumbers.ToArray()) + 1;
             sessionDataPath = Directory.CreateDirectory(path + string.Format("session_{0}", sessionNumber)).FullName;
             Directory.CreateDirectory(path + string.Format("session_{0}/gt", sessionNumber));
             Directory.CreateDirectory(path + string.Format("session_{0}/det", sessionNumber));

@@ -49,11 +49,11 @@ public class RandomSpawner : MonoBehaviour
 
     private Vector3 GetRandomPosition(NavMeshTriangulation navTriangulation)
     {
-        int l = navTriangulation.vertices.Length;
-        if(l > 0)
+        int vertexCount = navTriangulation.vertices.Length;
+        if(vertexCount > 0)
         {
-            int randomTriangleIndex = Random.Range(0, l);
-            return navTriangulation.vertices[randomTriangleIndex];
+            int randomVertexIndex = Random.Range(0, vertexCount);
+            return navTriangulation.vertices[randomVertexIndex];
         }
         Debug.LogError("Something went wrong with random spawning");
         return new Vector3();

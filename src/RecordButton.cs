@@ -10,12 +10,12 @@ public class RecordButton : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        var _button = GetComponent<Button>();
+        var button = GetComponent<Button>();
         // The recorder events below also refresh the label, so it stays right when sessions start
         // or stop without a click.
-        _button.onClick.AddListener(UpdateRecordButtonText);
+        button.onClick.AddListener(UpdateRecordButtonText);
 
-        _recordButtonText = _button.GetComponentInChildren<Text>();
+        _recordButtonText = button.GetComponentInChildren<Text>();
 
         _screenRecorder.OnScreenRecorderEnabled += UpdateRecordButtonText;
         _screenRecorder.OnScreenRecorderDisabled += UpdateRecordButtonText;

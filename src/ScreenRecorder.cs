@@ -304,12 +304,12 @@ public class ScreenRecorder : MonoBehaviour
             if (isVisibleByCamera(humanBoundingBox, spawnedHuman))
             {
                 humanFoundInscene = true;
-                Human _human = spawnedHuman.GetComponent<Human>();
+                Human human = spawnedHuman.GetComponent<Human>();
                 string seperationStr = ", ";
                 // Line layout: frame, human id, x, y, width, height in pixels from the top-left,
                 // then four -1 fields.
                 currentGroundTruthStreamWriter.Write((frameCounter - 1) + seperationStr);
-                currentGroundTruthStreamWriter.Write(_human.id + seperationStr);
+                currentGroundTruthStreamWriter.Write(human.id + seperationStr);
                 currentGroundTruthStreamWriter.Write(humanBoundingBox.x + seperationStr);
                 currentGroundTruthStreamWriter.Write(humanBoundingBox.y + seperationStr);
                 currentGroundTruthStreamWriter.Write(humanBoundingBox.width + seperationStr);
@@ -401,19 +401,19 @@ public class ScreenRecorder : MonoBehaviour
     /// </summary>
     private Rect GUIRectFromRenderer(Renderer renderer)
     {
-        var bounds = renderer.bounds.center;
+        var center = renderer.bounds.center;
         var extents = renderer.bounds.extents;
 
         Vector2[] extentPoints = 
         {
-           WorldToGUIPoint(new Vector3(bounds.x-extents.x, bounds.y-extents.y, bounds.z-extents.z)),
-           WorldToGUIPoint(new Vector3(bounds.x+extents.x, bounds.y-extents.y, bounds.z-extents.z)),
-           WorldToGUIPoint(new Vector3(bounds.x-extents.x, bounds.y-extents.y, bounds.z+extents.z)),
-           WorldToGUIPoint(new Vector3(bounds.x+extents.x, bounds.y-extents.y, bounds.z+extents.z)),
-           WorldToGUIPoint(new Vector3(bounds.x-extents.x, bounds.y+extents.y, bounds.z-extents.z)),
-           WorldToGUIPoint(new Vector3(bounds.x+extents.x, bounds.y+extents.y, bounds.z-extents.z)),
-           WorldToGUIPoint(new Vector3(bounds.x-extents.x, bounds.y+extents.y, bounds.z+extents.z)),
-           WorldToGUIPoint(new Vector3(bounds.x+extents.x, bounds.y+extents.y, bounds.z+extents.z))
+           WorldToGUIPoint(new Vector3(center.x-extents.x, center.y-extents.y, center.z-extents.z)),
+           WorldToGUIPoint(new Vector3(center.x+extents.x, center.y-extents.y, center.z-extents.z)),
+           WorldToGUIPoint(new Vector3(center.x-extents.x, center.y-extents.y, center.z+extents.z)),
+           WorldToGUIPoint(new Vector3(center.x+extents.x, center.y-extents.y, center.z+extents.z)),
+           WorldToGUIPoint(new Vector3(center.x-extents.x, center.y+extents.y, center.z-extents.z)),
+           WorldToGUIPoint(new Vector3(center.x+extents.x, center.y+extents.y, center.z-extents.z)),
+           WorldToGUIPoint(new Vector3(center.x-extents.x, center.y+extents.y, center.z+extents.z)),
+           WorldToGUIPoint(new Vector3(center.x+extents.x, center.y+extents.y, center.z+extents.z))
         };
 
         var min = extentPoints[0];
@@ -445,8 +445,8 @@ public class ScreenRecorder : MonoBehaviour
         {
             // Set once from the first frame's deltaTime, e.g. 15 fps with deltaTime 0.02 gives
             // (0.0667 / 0.02) * 0.25 ≈ 0.83; the flag is static, so all instances share it.
-            float timeScale = (1f / framesPerSecond);
-            Time.timeScale = (timeScale / Time.deltaTime) * .25f;
+            float secondsPerFrame = (1f / framesPerSecond);
+            Time.timeScale = (secondsPerFrame / Time.deltaTime) * .25f;
             FPSadjusted = true;
         }
     }
