@@ -101,9 +101,9 @@ public class CameraManager : MonoBehaviour {
     private void GetSessionNumberAndDataPath(out int sessionNumber, out string sessionDataPath)
     {
         string path = Path.GetFullPath(Directory.GetCurrentDirectory() + "/Data/");
-        if (!Directory.Exists(path.ToString()))
+        if (!Directory.Exists(path))
         {
-            Directory.CreateDirectory(path.ToString());
+            Directory.CreateDirectory(path);
         }
         string[] directories = Directory.GetDirectories(path);
 

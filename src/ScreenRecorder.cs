@@ -151,8 +151,7 @@ public class ScreenRecorder : MonoBehaviour
             folder = Application.dataPath;
             if (Application.isEditor == true)
             {
-                var stringPath = folder + "/..";
-                folder = Path.GetFullPath(stringPath);
+                folder = Path.GetFullPath(folder + "/..");
             }
             folder += "/screenshots";
 
@@ -187,16 +186,13 @@ public class ScreenRecorder : MonoBehaviour
         {
             // Size is read only when the targets are first made, so later width or height changes
             // do not apply.
-            var width = renderTextureWidth;
-            var height = renderTextureHeight;
-            rect = new Rect(0, 0, width, height);
-            renderTexture = new RenderTexture(width, height, 24);
-            screenShot = new Texture2D(width, height, TextureFormat.RGB24, false);
+            rect = new Rect(0, 0, renderTextureWidth, renderTextureHeight);
+            renderTexture = new RenderTexture(renderTextureWidth, renderTextureHeight, 24);
+            screenShot = new Texture2D(renderTextureWidth, renderTextureHeight, TextureFormat.RGB24, false);
         }
 
-        var cameraToUse = activeCamera;
-        cameraToUse.targetTexture = renderTexture;
-        cameraToUse.Render();
+        activeCamera.targetTexture = renderTexture;
+        activeCamera.Render();
         RenderTexture.active = renderTexture;
         // ReadPixels copies from the active render target, so it must run while renderTexture is
         // active.
@@ -252,7 +248,7 @@ public class ScreenRecorder : MonoBehaviour
         // The boxes are projected while renderTexture is still the target, so they are in its pixels.
         gatherCurrentFrameHumanData();
         // Released so the camera renders to the screen again.
-        cameraToUse.targetTexture = null;
+        activeCamera.targetTexture = null;
 
         if (hideGameObject != null)
         {
@@ -431,11 +427,10 @@ public class ScreenRecorder : MonoBehaviour
     // The point is projected through activeCamera into the pixels of the recorded image.
     private Vector2 WorldToGUIPoint(Vector3 world)
     {
-        var point = activeCamera.WorldToScreenPoint(world);
-        var returnVector = (Vector2)point;
+        var point = (Vector2)activeCamera.WorldToScreenPoint(world);
         // e.g. in a 600-pixel-high image, screen y 100 becomes GUI y 500.
-        returnVector.y = rect.height - returnVector.y;
-        return returnVector;
+        point.y = rect.height - point.y;
+        return point;
     }
 
     private void adjustTimeScaleToDesiredFPS()
